@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using SysaTro.SMSArsenal;
+using SysaTro.WellaVex;
 using Android.App;
 using Android.Widget;
 using Android.Views;
@@ -663,7 +663,7 @@ namespace SysaTro
                             RestoreService();
 
 
-                            Android.App.NotificationManager nm = (Android.App.NotificationManager)GetSystemService(Android.App.NotificationService);
+                            Android.App.NotificationManager nm = (Android.App.NotificationManager)GetSystemService(NotificationService);
                             nm.CancelAll();
                         }; break;
                     default:
@@ -698,7 +698,7 @@ namespace SysaTro
                     RestoreService();
 
 
-                    Android.App.NotificationManager nm = (Android.App.NotificationManager)GetSystemService(Android.App.NotificationService);
+                    Android.App.NotificationManager nm = (Android.App.NotificationManager)GetSystemService(NotificationService);
                     nm.CancelAll();
 
                 }
@@ -734,7 +734,7 @@ namespace SysaTro
                                 }
                                 else
                                 {
-                                    soundUri = Android.Net.Uri.Parse("android.resource://" + PackageName + "/raw/" + Resource.Raw.good_signal_instant);
+                                    soundUri = Android.Net.Uri.Parse("android.resource://" + PackageName + "/raw/" + Resource.Raw.normal);
 
                                 }
                                 Ringtone r = RingtoneManager.GetRingtone(this, soundUri);

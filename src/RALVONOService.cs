@@ -11,7 +11,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using SysaTro.SMSArsenal;
+using SysaTro.WellaVex;
 
 namespace SysaTro
 {
@@ -135,7 +135,7 @@ namespace SysaTro
 			Notification.Builder builder = new Notification.Builder (this);
 			builder.SetContentTitle ("Новое сообщение");
 			builder.SetContentIntent (pendingIntent);
-			builder.SetSmallIcon(Resource.Drawable.icon);
+			builder.SetSmallIcon(Resource.Drawable.Icon);
 			builder.SetWhen (Java.Lang.JavaSystem.CurrentTimeMillis ());
 			builder.SetDefaults (NotificationDefaults.Vibrate | NotificationDefaults.Lights);
 			builder.SetAutoCancel (true);
@@ -143,13 +143,13 @@ namespace SysaTro
 			
 			Notification notif = builder.Notification;
 			if (isAlarm) {
-				notif.Sound = Android.Net.Uri.Parse ("android.resource://" + PackageName + "/raw/" + Resource.Raw.siren);
+				notif.Sound = Android.Net.Uri.Parse ("android.resource://" + PackageName + "/raw/" + Resource.Raw.alarm);
 				if (MainActivity.appset.longPlayAlarm) {
 					// With Insistent, the sound repeats until the user reacts to the notification.
 					notif.Flags = NotificationFlags.Insistent;
 				}
 			} else {
-				notif.Sound = Android.Net.Uri.Parse ("android.resource://" + PackageName + "/raw/" + Resource.Raw.ring);
+				notif.Sound = Android.Net.Uri.Parse ("android.resource://" + PackageName + "/raw/" + Resource.Raw.normal);
 			}
 
 			NotificationManager notificationManager = (NotificationManager)GetSystemService(NotificationService);

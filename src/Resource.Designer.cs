@@ -54,6 +54,21 @@ namespace SysaTro {
 			// aapt resource value: 0x7f020008
 			public const int send_email = 2130837512;
 			
+			// aapt resource value: 0x7f020009
+			public const int sharp_important_chat512 = 2130837513;
+			
+			// aapt resource value: 0x7f02000a
+			public const int sharp_important_chat512_red = 2130837514;
+			
+			// aapt resource value: 0x7f02000b
+			public const int sharp_important_chat512_blue = 2130837515;
+			
+			// aapt resource value: 0x7f02000c
+			public const int sharp_important_chat512_date = 2130837516;
+			
+			// aapt resource value: 0x7f02000d
+			public const int sharp_important_chat512_date_blue = 2130837517;
+			
 			static Drawable() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -100,6 +115,30 @@ namespace SysaTro {
 			// aapt resource value: 0x7f070002
 			public const int txtViewName = 2131165186;
 			
+			// aapt resource value: 0x7f07000c
+			public const int tvPhone = 2131165196;
+			
+			// aapt resource value: 0x7f07000d
+			public const int edtHint = 2131165197;
+			
+			// aapt resource value: 0x7f07000e
+			public const int btnSend = 2131165198;
+			
+			// aapt resource value: 0x7f07000f
+			public const int listView = 2131165199;
+			
+			// aapt resource value: 0x7f070010
+			public const int tvName = 2131165200;
+			
+			// aapt resource value: 0x7f070011
+			public const int llist = 2131165201;
+			
+			// aapt resource value: 0x7f070012
+			public const int edtText = 2131165202;
+			
+			// aapt resource value: 0x7f070013
+			public const int menuLongVibration = 2131165203;
+			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -119,6 +158,15 @@ namespace SysaTro {
 			// aapt resource value: 0x7f030002
 			public const int StartPage = 2130903042;
 			
+			// aapt resource value: 0x7f030003
+			public const int AccessPage = 2130903043;
+			
+			// aapt resource value: 0x7f030004
+			public const int MainForm = 2130903044;
+			
+			// aapt resource value: 0x7f030005
+			public const int ContactMessages = 2130903045;
+			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -131,6 +179,9 @@ namespace SysaTro {
 			
 			// aapt resource value: 0x7f060000
 			public const int menu_main = 2131099648;
+			
+			// aapt resource value: 0x7f060001
+			public const int options_menu = 2131099649;
 			
 			static Menu() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

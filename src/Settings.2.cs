@@ -16,7 +16,7 @@ namespace SysaTro
     /// the binary formatter.
     /// </summary>
     [Serializable]
-    public class Settings
+    public partial class Settings
     {
         public Dictionary<long, List<WellaVex.MessengerMessage>> History = new Dictionary<long, List<WellaVex.MessengerMessage>>();
 

@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using Android.Runtime;
+using SysaTro;
+using SysaTro.WellaVex;
+using Xunit;
+
+public class SettingsTests
+{
+    // Job 14: a save without collections loads with empty ones and without queued polls (To 0);
+    // OnStop saves what was loaded.
+    [Fact]
+    public void SavedSettingsLoadOnStartAndSaveOnStop()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        Device.Start(typeof(MainActivity).Assembly, folder, false);
+        var saved = new Settings { History = null, Contacts = null, UnsendedStatus = null, LastCount = null, Phone = "79990000001" };
+        saved.UnsendedMessages = new List<MessengerMessage> { new MessengerMessage { To = 0 }, new MessengerMessage { To = 2, TextMessage = "Принято" } };
+        using (Stream file = File.Create(Path.Combine(folder, "save")))
+            new BinaryFormatter().Serialize(file, saved);
+
+        Device.Launch(typeof(MainActivity)).Stop();
+
+        Settings loaded;
+        using (Stream file = File.OpenRead(Path.Combine(folder, "save")))
+            loaded = (Settings)new BinaryFormatter().Deserialize(file);
+        foreach (Settings settings in new[] { MainActivity.appset, loaded })
+        {
+            Assert.Equal("79990000001", settings.Phone);
+            Assert.Empty(settings.History);
+            Assert.Empty(settings.Contacts);
+            Assert.Empty(settings.UnsendedStatus);
+            Assert.Equal("Принято", Assert.Single(settings.UnsendedMessages).TextMessage);
+        }
+        Assert.Empty(MainActivity.appset.LastCount);
+    }
+}
