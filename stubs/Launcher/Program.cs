@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using Android.App;
 using Android.Content;
@@ -17,6 +18,7 @@ static class Program
 
     static void Main(string[] args)
     {
+        Console.InputEncoding = Console.OutputEncoding = new UTF8Encoding(false);
         Assembly app = typeof(SysaTro.Resource).Assembly;
         Device.Start(app, args[0], !args.Contains("--no-network"));
         mainActivity = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
@@ -52,12 +54,12 @@ static class Program
 
     static void Run(Activity activity, string[] words)
     {
-        View view = words.Length > 1 && activity?.Content != null ? activity.Content.FindViewById(Device.Id("Id", words[1])) : null;
+        View view() => activity.Content.FindViewById(Device.Id("Id", words[1]));
         switch (words[0])
         {
-            case "type": ((TextView)view).Text = words.Length > 2 ? words[2] : ""; break;
-            case "click": view.PerformClick(); break;
-            case "pick": ((ListView)view).PerformItemClick(int.Parse(words[2])); break;
+            case "type": ((TextView)view()).Text = words.Length > 2 ? words[2] : ""; break;
+            case "click": view().PerformClick(); break;
+            case "pick": ((ListView)view()).PerformItemClick(int.Parse(words[2])); break;
             case "ok": Device.Dialog.Button.PerformClick(); break;
             case "menu":
                 activity.Menu = activity.Menu ?? new Menu();
