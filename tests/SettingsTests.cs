@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.Serialization.Formatters.Binary;
 using Android.Runtime;
 using SysaTro;
 using SysaTro.WellaVex;
@@ -13,19 +11,15 @@ public class SettingsTests
     [Fact]
     public void SavedSettingsLoadOnStartAndSaveOnStop()
     {
-        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        string folder = Phone.NewFolder();
         Device.Start(typeof(MainActivity).Assembly, folder, false);
         var saved = new Settings { History = null, Contacts = null, UnsendedStatus = null, LastCount = null, Phone = "79990000001" };
         saved.UnsendedMessages = new List<MessengerMessage> { new MessengerMessage { To = 0 }, new MessengerMessage { To = 2, TextMessage = "Принято" } };
-        using (Stream file = File.Create(Path.Combine(folder, "save")))
-            new BinaryFormatter().Serialize(file, saved);
+        Phone.Save(folder, saved);
 
         Device.Launch(typeof(MainActivity)).Stop();
 
-        Settings loaded;
-        using (Stream file = File.OpenRead(Path.Combine(folder, "save")))
-            loaded = (Settings)new BinaryFormatter().Deserialize(file);
-        foreach (Settings settings in new[] { MainActivity.appset, loaded })
+        foreach (Settings settings in new[] { MainActivity.appset, Phone.Saved(folder) })
         {
             Assert.Equal("79990000001", settings.Phone);
             Assert.Empty(settings.History);
