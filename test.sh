@@ -3,6 +3,9 @@
 # and stops the servers. The second server lists a server where nothing listens and lets tokens live 2 s.
 set -euo pipefail
 cd "$(dirname "$0")"
+# Mono stops threads with Thread.Abort (RALVONOService.OnDestroy) safely in hybrid suspend mode; on arm64 its
+# default mode crashes when the thread aborted is busy.
+export MONO_THREADS_SUSPEND=hybrid
 dotnet build RALVONO.sln -v q -nologo
 export RALVONO_TEST_DIR=$(mktemp -d)
 pids=()

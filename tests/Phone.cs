@@ -102,18 +102,27 @@ sealed class Phone : IDisposable
         return Screen = Read();
     }
 
-    // Waits for a line with this text printed since the last command.
-    public string Expect(string text, int seconds = 40)
+    public string Printed
     {
-        DateTime end = DateTime.Now.AddSeconds(seconds);
-        lock (output)
-            while (true)
-            {
-                string line = output.Skip(commandStart).FirstOrDefault(l => l.Contains(text));
-                if (line != null)
-                    return line;
-                Assert.True(DateTime.Now < end && Monitor.Wait(output, end - DateTime.Now), "not printed: " + text);
-            }
+        get
+        {
+            lock (output)
+                return string.Join("\n", output);
+        }
+    }
+
+    // Waits until a line with this text is printed after the last command: a screen (seen every second) or a
+    // notification or sound.
+    public void Expect(string text, int seconds = 40)
+    {
+        int from = commandStart;
+        for (DateTime end = DateTime.Now.AddSeconds(seconds); ; Do("wait 1"))
+        {
+            lock (output)
+                if (output.Skip(from).Any(line => line.Contains(text)))
+                    return;
+            Assert.True(DateTime.Now < end, "not printed: " + text);
+        }
     }
 
     public void Dispose()

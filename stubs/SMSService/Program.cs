@@ -18,7 +18,7 @@ builder.Services.AddSingleton(new SMSService((config["servers"] ?? $"localhost:{
     TimeSpan.FromSeconds(config.GetValue("token-lifetime", 3600.0)), File.ReadAllLines(config["users"]), config["outbox"]));
 var app = builder.Build();
 ((IApplicationBuilder)app).UseSoapEndpoint<SMSService>("/smsservice.asmx", new SoapEncoderOptions(), SoapSerializer.XmlSerializer);
-Console.WriteLine($"smsservice.asmx on https://localhost:{port}/smsservice.asmx");
+app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine($"smsservice.asmx on https://localhost:{port}/smsservice.asmx"));
 app.Run();
 
 [ServiceContract(Namespace = "http://tempuri.org/")]
