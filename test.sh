@@ -19,4 +19,4 @@ for server in "44380 localhost:44380 3600" "44390 localhost:44390,localhost:4439
     sleep 0.5
   done
 done
-dotnet test RALVONO.sln --no-build
+timeout 1500 dotnet test RALVONO.sln --no-build
