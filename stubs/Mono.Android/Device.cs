@@ -48,6 +48,13 @@ namespace Android.Runtime
         static FieldInfo[] Fields(string kind) => App.GetTypes().First(t => t.Name == kind && t.DeclaringType?.Name == "Resource").GetFields();
         internal static int Id(string kind, string name) => (int)Fields(kind).First(f => f.Name == name).GetRawConstantValue();
         internal static string Name(string kind, int id) => Fields(kind).FirstOrDefault(f => (int)f.GetRawConstantValue() == id)?.Name;
+        // The Resource.Id value of an element's android:id="@+id/X", if it has one.
+        internal static int? IdOf(XElement element)
+        {
+            string id = (string)element.Attribute(Xmlns + "id");
+            return id == null ? (int?)null : Id("Id", id.Substring(id.IndexOf('/') + 1));
+        }
+
         internal static string Sound(Net.Uri uri) => Name("Raw", int.Parse(uri.ToString().Split('/').Last()));
 
         internal static XElement Resource(string kind, int id, string extension)

@@ -67,9 +67,7 @@ namespace Android.Views
         internal static View Inflate(Context context, XElement element)
         {
             var view = (View)Activator.CreateInstance(typeof(View).Assembly.GetType("Android.Widget." + element.Name.LocalName, true), context);
-            string id = (string)element.Attribute(Device.Xmlns + "id");
-            if (id != null)
-                view.Id = Device.Id("Id", id.Substring(id.IndexOf('/') + 1));
+            view.Id = Device.IdOf(element) ?? view.Id;
             if (view is Widget.TextView textView)
                 textView.Text = (string)element.Attribute(Device.Xmlns + "text") ?? "";
             foreach (XElement child in element.Elements())
@@ -137,10 +135,9 @@ namespace Android.Views
         {
             foreach (XElement item in Device.Resource("Menu", menuRes, ".xml").Elements("item"))
             {
-                string id = (string)item.Attribute(Device.Xmlns + "id");
                 ((Menu)menu).Items.Add(new MenuItem
                 {
-                    ItemId = Device.Id("Id", id.Substring(id.IndexOf('/') + 1)),
+                    ItemId = Device.IdOf(item).Value,
                     Title = (string)item.Attribute(Device.Xmlns + "title"),
                     Checkable = (bool?)item.Attribute(Device.Xmlns + "checkable") ?? false,
                 });
