@@ -317,6 +317,8 @@ namespace SysaTro
             InputMethodManager imm = (InputMethodManager)GetSystemService(InputMethodService);
             imm.ToggleSoftInput(ShowFlags.Implicit, HideSoftInputFlags.ImplicitOnly);
 
+            if (receiver != null)
+                UnregisterReceiver(receiver);
             receiver = new RALVONOMessageReceiver();
 
             IntentFilter filter = new IntentFilter();
@@ -424,7 +426,14 @@ namespace SysaTro
                     catch
                     {
                         RestoreService();
+                        // The restarted service's binder comes only after this handler; till then the message is queued in the save.
+                        if (binder != null)
                       SendMessage(null, e);
+                        else
+                        {
+                            appset.UnsendedMessages.Add(msg);
+                            SaveSettings();
+                        }
                     }
 
                                                     if (sender != null)
@@ -658,7 +667,10 @@ namespace SysaTro
                             var listView = FindViewById<ListView>(Resource.Id.listView);
 
                             TextView tvName = (TextView)FindViewById<TextView>(Resource.Id.tvName);
-                         AdapterView.ItemClickEventArgs ev=new AdapterView.ItemClickEventArgs(listView, tvName, 0, 0);
+                            // The chat that was open, or the first one when the activity is new.
+                            long id_user = Convert.ToInt64(tvName?.GetTag(Resource.Id.tvName));
+                            int position = Math.Max(0, Array.FindIndex(appset.Contacts, c => c.IDUser == id_user));
+                         AdapterView.ItemClickEventArgs ev=new AdapterView.ItemClickEventArgs(listView, tvName, position, position);
                             lv_ItemClick(Resource.Id.listView, ev);
                             RestoreService();
 
@@ -692,7 +704,9 @@ namespace SysaTro
                     var listView = FindViewById<ListView>(Resource.Id.listView);
 
                     tvName = (TextView)FindViewById<TextView>(Resource.Id.tvName);
-                    AdapterView.ItemClickEventArgs ev = new AdapterView.ItemClickEventArgs(listView, tvName, 0, 0);
+                    // The chat of a contact who sent the unread messages.
+                    int position = Math.Max(0, Array.FindIndex(appset.Contacts, c => appset.LastCount.ContainsKey(c.IDUser)));
+                    AdapterView.ItemClickEventArgs ev = new AdapterView.ItemClickEventArgs(listView, tvName, position, position);
 
                     lv_ItemClick(Resource.Id.listView, ev);
                     RestoreService();
@@ -777,6 +791,7 @@ namespace SysaTro
                     edtPhone.Text = "";
                     Button btnSend = (Button)FindViewById<Button>(Resource.Id.btnSend);
                     btnSend.Click += ValidateUser;
+                    btnSend.Click -= RegisterUser;
                     count++;
 
                 }

@@ -28,9 +28,11 @@ namespace SysaTro
                     SetMessageStatusAnswer res = sa.SetMessagesStatus(MainActivity.appset.Token, IDMessages, Status);
                     // An expired token is renewed with the stored credentials. Throwing afterwards
                     // sends control to the catch, so the request is repeated with the new Token.
+                    // If the service refuses the credentials, the Unauthorized answer is returned.
                     if (res.Status == HttpStatusCode.Unauthorized)
                     {
-                        AuthUser(MainActivity.appset.Login, MainActivity.appset.Password);
+                        if (AuthUser(MainActivity.appset.Login, MainActivity.appset.Password).Status != HttpStatusCode.OK)
+                            return res;
                         throw new Exception();
                     }
                     return res;
@@ -52,7 +54,8 @@ namespace SysaTro
                     SetMessageStatusAnswer res = sa.SetMessageStatus(MainActivity.appset.Token, IDMessage, Status);
                     if (res.Status == HttpStatusCode.Unauthorized)
                     {
-                        AuthUser(MainActivity.appset.Login, MainActivity.appset.Password);
+                        if (AuthUser(MainActivity.appset.Login, MainActivity.appset.Password).Status != HttpStatusCode.OK)
+                            return res;
                         throw new Exception();
                     }
                     return res;
@@ -74,7 +77,8 @@ namespace SysaTro
                     SendMessageByMessengerAnswer res = sa.SendMessageByMessenger(MainActivity.appset.Token, To, Text);
                     if (res.Status == HttpStatusCode.Unauthorized)
                     {
-                        AuthUser(MainActivity.appset.Login, MainActivity.appset.Password);
+                        if (AuthUser(MainActivity.appset.Login, MainActivity.appset.Password).Status != HttpStatusCode.OK)
+                            return res;
                         throw new Exception();
                     }
                     return res;
@@ -97,7 +101,8 @@ namespace SysaTro
                     GetContactsAnswer res = sa.GetContacts(MainActivity.appset.Token);
                     if (res.Status == HttpStatusCode.Unauthorized)
                     {
-                        AuthUser(MainActivity.appset.Login, MainActivity.appset.Password);
+                        if (AuthUser(MainActivity.appset.Login, MainActivity.appset.Password).Status != HttpStatusCode.OK)
+                            return res;
                         throw new Exception();
                     }
                     return res;
@@ -155,12 +160,12 @@ namespace SysaTro
 
         /// <summary>
         /// Rotates to the next server in round-robin order and builds a fresh client pointing at
-        /// it. Without a server list it uses a client with the default Url.
+        /// it. Without a server list, or with an empty one, it uses a client with the default Url.
         /// </summary>
         private static void GetCurrentServer()
         {
             int TryCount = 1;
-            if (MainActivity.appset.Servers != null)
+            if (MainActivity.appset.Servers != null && MainActivity.appset.Servers.Count > 0)
                 while (true)
                 {
                     try

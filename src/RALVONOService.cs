@@ -21,6 +21,7 @@ namespace SysaTro
 	{
 		RALVONOServiceBinder binder;
 		Thread thrReal;
+		Thread thrTest;
 
 		// Each null collection is replaced with an empty one, so other code can use them without
 		// null checks. If reading or deserializing fails, fresh default settings are returned.
@@ -99,14 +100,15 @@ namespace SysaTro
 			}
 		}
 		
-		// The settings are reloaded from the file on every start command. The null check keeps a
-		// single sender thread running. RedeliverIntent asks the system to restart the service
-		// with its last intent if it is killed.
+		// The settings are reloaded from the file on every start command. The null checks keep a
+		// single poll thread and a single sender thread running. RedeliverIntent asks the system to
+		// restart the service with its last intent if it is killed.
 		public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
 		{
 			MainActivity.appset = LoadSettings();
 
-			TestCycleMessages();
+			if (thrTest == null)
+				TestCycleMessages();
 			if (thrReal == null)
 			{
 				thrReal = new Thread(RealCycleMessages);
@@ -122,6 +124,9 @@ namespace SysaTro
 			if (thrReal != null)
 				thrReal.Abort();
 			thrReal = null;
+			if (thrTest != null)
+				thrTest.Abort();
+			thrTest = null;
 		}
 
 		void SendNotification (String message, bool isAlarm)
@@ -146,7 +151,7 @@ namespace SysaTro
 				notif.Sound = Android.Net.Uri.Parse ("android.resource://" + PackageName + "/raw/" + Resource.Raw.alarm);
 				if (MainActivity.appset.longPlayAlarm) {
 					// With Insistent, the sound repeats until the user reacts to the notification.
-					notif.Flags = NotificationFlags.Insistent;
+					notif.Flags |= NotificationFlags.Insistent;
 				}
 			} else {
 				notif.Sound = Android.Net.Uri.Parse ("android.resource://" + PackageName + "/raw/" + Resource.Raw.normal);
@@ -222,7 +227,8 @@ namespace SysaTro
 												
 												}
 												try {
-													MainActivity.appset.UnsendedStatus.Add (item.IDMessage);		
+													lock (MainActivity.appset.UnsendedStatus)
+														MainActivity.appset.UnsendedStatus.Add (item.IDMessage);		
 												
 													isNew = true;
 													if (item.TextMessage.Contains ("Пожар") || item.TextMessage.Contains ("Тревога")) {
@@ -269,7 +275,7 @@ namespace SysaTro
 		// messages, so it acts as a poll. It also reports every collected ID as delivered. Any
 		// exception is swallowed so the loop keeps running.
 		public void TestCycleMessages() {
-			Thread thrTest = new Thread(() => {
+			thrTest = new Thread(() => {
 				while (true) {
 					try {
 						MessengerMessage msg2 = new MessengerMessage();
@@ -280,10 +286,14 @@ namespace SysaTro
 						}
 
 						if (MainActivity.appset.UnsendedStatus.Count > 0) {
-							List<long> unsended = MainActivity.appset.UnsendedStatus;
+							// A copy: IDs that the sender thread adds meanwhile stay to be reported next time.
+							List<long> unsended;
+							lock (MainActivity.appset.UnsendedStatus)
+								unsended = new List<long>(MainActivity.appset.UnsendedStatus);
 							SetMessageStatusAnswer result = ProxyService.SetMessagesStatus(unsended.ToArray(), StatusSMS.Delivered);
 							if (result.Status == HttpStatusCode.OK) {						
-								MainActivity.appset.UnsendedStatus.RemoveRange(0, unsended.Count);
+								lock (MainActivity.appset.UnsendedStatus)
+									MainActivity.appset.UnsendedStatus.RemoveRange(0, unsended.Count);
 							}
 						}
 						

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.RegularExpressions;
 using SysaTro;
@@ -54,6 +55,7 @@ public class AppTests
             phone.Do("ok");
             phone.Do("type edtHint " + Server.Code(44380, "79990000004"));
             string screen = phone.Do("click btnSend");
+            Assert.DoesNotContain("dialog", screen);
             Assert.Contains("[0] Дежурный оператор\n    [1] Иванов Иван\n    [2] Петров Пётр", screen);
             Assert.Contains("left sharp_important_chat512_blue \"Ждём на объекте\"", phone.Do("pick listView 1"));
         }
@@ -63,12 +65,19 @@ public class AppTests
     public void LaterStartComesBackSignedInOrGivesSignInDialog()
     {
         using (var phone = new Phone(Phone.SignedIn(Operator)))
+        {
             Assert.Contains("ListView #listView", phone.Screen);
+            phone.Do("pick listView 1");
+            phone.Do("home");
+            Assert.Contains("TextView #tvName \"Петров Пётр\"", phone.Do("open"));
+        }
 
+        // An empty saved server list falls back to the default server.
         string folder = Phone.SignedIn(Operator);
         Settings settings = Phone.Saved(folder);
         settings.currentView = 0;
         settings.Password = "0";
+        settings.Servers = new Collection<string>();
         Phone.Save(folder, settings);
         using (var phone = new Phone(folder))
         {
@@ -132,6 +141,17 @@ public class AppTests
     {
         using (var phone = new Phone(Phone.SignedIn(Operator)))
         {
+            // Coming back to the app restarts the service, which then polls once every 15 s.
+            for (int i = 0; i < 3; i++)
+            {
+                phone.Do("wait 1");
+                phone.Do("home");
+                phone.Do("open");
+            }
+            phone.Do("wait 2");
+            int polls = Count(phone.Printed, "UnsendedMessages.Count=");
+            phone.Do("wait 16");
+            Assert.Equal(polls + 1, Count(phone.Printed, "UnsendedMessages.Count="));
             Assert.Equal("(home screen)", phone.Do("back"));
             Messaging.Send(Ivanov, 0, "Объект 12 под охраной");
             phone.Expect("Новое сообщение: Объект 12 под охраной (sound normal)");

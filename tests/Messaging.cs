@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using SysaTro;
+using SysaTro.WellaVex;
 using Xunit;
 
 // The service's jobs between the duty operator (IDUser 1) and Ivanov (IDUser 2), each a launcher with its
@@ -37,14 +41,19 @@ public class Messaging
         }
     }
 
+    // On the contact list a message opens its sender's chat; an open chat shows what arrives.
     [Fact]
-    public void OpenChatShowsArrivingAlarmWithAlarmSound()
+    public void ArrivingMessageOpensSendersChatWhichShowsAlarmWithAlarmSound()
     {
-        using (var phone = new Phone(Phone.SignedIn(Operator)))
+        string folder = Phone.SignedIn(Operator);
+        Settings settings = Phone.Saved(folder);
+        Array.Reverse(settings.Contacts);
+        settings.History[2] = new List<MessengerMessage> { new MessengerMessage { IDMessage = 1, From = 1, To = 2, TextMessage = "Вызов 8 принят" } };
+        Phone.Save(folder, settings);
+        using (var phone = new Phone(folder))
         {
-            phone.Do("pick listView 0");
-            phone.Do("type edtText Вызов 8 принят");
-            phone.Do("click btnSend");
+            Send(Ivanov, 0, "Выезжаю на объект 8");
+            phone.Expect("TextView #tvName \"Иванов Иван\"");
             Send(Ivanov, 0, "Пожар на объекте 8");
             phone.Expect("left sharp_important_chat512_red \"Пожар на объекте 8\"");
             Assert.Contains("[sound] alarm", phone.Printed);

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using SysaTro;
 using SysaTro.WellaVex;
 using Xunit;
@@ -24,7 +25,7 @@ public class ProxyServiceTests
 
     // Job 13: a call that fails on a server moves on to the next; an expired token is renewed and the call repeated.
     [Fact]
-    public void FailingServerIsLeftAndExpiredTokenRenewed()
+    public async Task FailingServerIsLeftAndExpiredTokenRenewed()
     {
         SignUp("79990000003");
         Assert.Equal(new[] { "localhost:44390", "localhost:44399" }, MainActivity.appset.Servers);
@@ -39,6 +40,13 @@ public class ProxyServiceTests
         Assert.Equal(HttpStatusCode.OK, contacts.Status);
         Assert.NotEqual(token, MainActivity.appset.Token);
         Assert.Equal(3, contacts.Contacts.Length);
+
+        // Renewal refused: the Unauthorized answer comes back.
+        MainActivity.appset.Password = "0";
+        Thread.Sleep(2500);
+        Task<GetContactsAnswer> call = Task.Run(() => ProxyService.GetContacts());
+        Assert.Same(call, await Task.WhenAny(call, Task.Delay(20000)));
+        Assert.Equal(HttpStatusCode.Unauthorized, (await call).Status);
     }
 
     [Fact]

@@ -2,6 +2,7 @@
 // broadcasts, services, system managers and sounds, as the app uses them.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Android.App;
 using Android.OS;
 using Android.Runtime;
@@ -65,10 +66,16 @@ namespace Android.Content
             return null;
         }
 
+        public void UnregisterReceiver(BroadcastReceiver receiver) => Device.Receivers.RemoveAll(r => r.receiver == receiver);
+
+        // As on Android, the receivers run later on the main thread, not on the sender's thread.
         public void SendBroadcast(Intent intent)
         {
-            lock (Device.MainThread)
-                Device.Broadcast(this, intent);
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                lock (Device.MainThread)
+                    Device.Broadcast(this, intent);
+            });
         }
     }
 
