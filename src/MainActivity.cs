@@ -187,13 +187,13 @@ namespace SysaTro
             {
                 SetContentView(Resource.Layout.AccessPage);
                 appset.currentView = Resource.Layout.AccessPage;
-                TextView tvPhone = (TextView)FindViewById<TextView>(Resource.Id.tvPhone);
+                TextView tvPhone = FindViewById<TextView>(Resource.Id.tvPhone);
                 tvPhone.Text = "Укажите номер телефона, на который будет выслан код подтверждения";
 
-                EditText edtPhone = (EditText)FindViewById<EditText>(Resource.Id.edtHint);
+                EditText edtPhone = FindViewById<EditText>(Resource.Id.edtHint);
                 edtPhone.SetSelection(edtPhone.Text.Length);
 
-                Button btnSend = (Button)FindViewById<Button>(Resource.Id.btnSend);
+                Button btnSend = FindViewById<Button>(Resource.Id.btnSend);
                 btnSend.Click += RegisterUser;
             }
             else
@@ -202,11 +202,11 @@ namespace SysaTro
                 {
                     SetContentView(Resource.Layout.AccessPage);
                     appset.currentView = Resource.Layout.AccessPage;
-                    TextView tvPhone = (TextView)FindViewById<TextView>(Resource.Id.tvPhone);
+                    TextView tvPhone = FindViewById<TextView>(Resource.Id.tvPhone);
                     tvPhone.Text = "Укажите код подтверждения высланный на указанный номер телефона";
-                    EditText edtPhone = (EditText)FindViewById<EditText>(Resource.Id.edtHint);
+                    EditText edtPhone = FindViewById<EditText>(Resource.Id.edtHint);
                     edtPhone.Text = "";
-                    Button btnSend = (Button)FindViewById<Button>(Resource.Id.btnSend);
+                    Button btnSend = FindViewById<Button>(Resource.Id.btnSend);
                     btnSend.Click += ValidateUser;
                 }
             }
@@ -351,14 +351,14 @@ namespace SysaTro
         {
             SetContentView(Resource.Layout.ContactMessages);
             appset.currentView = Resource.Layout.ContactMessages;
-            TextView tvName = (TextView)FindViewById<TextView>(Resource.Id.tvName);
+            TextView tvName = FindViewById<TextView>(Resource.Id.tvName);
             tvName.SetTag(Resource.Id.tvName, appset.Contacts[e.Id].IDUser);
             tvName.Text = appset.Contacts[e.Id].Name;
             int numberOfLast = 100;
             if (appset.History.ContainsKey(appset.Contacts[e.Id].IDUser))
             {
 
-                LinearLayout ll = (LinearLayout)FindViewById<LinearLayout>(Resource.Id.llist);
+                LinearLayout ll = FindViewById<LinearLayout>(Resource.Id.llist);
                 int j = 0;
                 if (appset.History[appset.Contacts[e.Id].IDUser].Count > numberOfLast)
                 {
@@ -383,7 +383,7 @@ namespace SysaTro
                     }
 
             }
-            Button btnSend = (Button)FindViewById<Button>(Resource.Id.btnSend);
+            Button btnSend = FindViewById<Button>(Resource.Id.btnSend);
             btnSend.Click += SendMessage;
             btnSend.SetTag(Resource.Id.btnSend, appset.Contacts[e.Id].IDUser);
         }
@@ -398,7 +398,7 @@ namespace SysaTro
             }
 
             //Если сообщение не пустое, то выполняем операцию, иначе игнорируем
-            EditText edtText = (EditText)FindViewById<EditText>(Resource.Id.edtText);
+            EditText edtText = FindViewById<EditText>(Resource.Id.edtText);
             if (edtText.Text.Trim().Length > 0)
             {
                 MessengerMessage msg = new MessengerMessage();
@@ -465,7 +465,7 @@ namespace SysaTro
         {
             if (txtparts.Trim().Length > 0)
             {
-                LinearLayout ll = (LinearLayout)FindViewById<LinearLayout>(Resource.Id.llist);
+                LinearLayout ll = FindViewById<LinearLayout>(Resource.Id.llist);
 
                 
                 int wl = this.Resources.DisplayMetrics.WidthPixels;
@@ -544,7 +544,7 @@ namespace SysaTro
                 try
                 {
                     tv.RequestFocus();
-                    EditText edtText = (EditText)FindViewById<EditText>(Resource.Id.edtText);
+                    EditText edtText = FindViewById<EditText>(Resource.Id.edtText);
                     edtText.RequestFocus();
                     HideKeyboard();
                 }
@@ -565,11 +565,11 @@ namespace SysaTro
         {
             
 
-            ValidateUserAnswer ans = ProxyService.ValidateUser(appset.Phone, ((TextView)FindViewById<EditText>(Resource.Id.edtHint)).Text);
+            ValidateUserAnswer ans = ProxyService.ValidateUser(appset.Phone, FindViewById<EditText>(Resource.Id.edtHint).Text);
             if (ans.Status==HttpStatusCode.OK)
             {
                 MD5CryptoServiceProvider md = new MD5CryptoServiceProvider();
-                byte[] md5 = md.ComputeHash(Encoding.UTF8.GetBytes(appset.Phone + ((TextView)FindViewById<EditText>(Resource.Id.edtHint)).Text));
+                byte[] md5 = md.ComputeHash(Encoding.UTF8.GetBytes(appset.Phone + FindViewById<EditText>(Resource.Id.edtHint).Text));
                 appset.Login = appset.Phone;
                 appset.Password = BitConverter.ToString(md5).Replace("-", "").ToLower();
                 AuthUserAnswer ans2 = ProxyService.AuthUser(appset.Login, appset.Password);
@@ -666,7 +666,7 @@ namespace SysaTro
                         {
                             var listView = FindViewById<ListView>(Resource.Id.listView);
 
-                            TextView tvName = (TextView)FindViewById<TextView>(Resource.Id.tvName);
+                            TextView tvName = FindViewById<TextView>(Resource.Id.tvName);
                             // The chat that was open, or the first one when the activity is new.
                             long id_user = Convert.ToInt64(tvName?.GetTag(Resource.Id.tvName));
                             int position = Math.Max(0, Array.FindIndex(appset.Contacts, c => c.IDUser == id_user));
@@ -695,7 +695,7 @@ namespace SysaTro
         }
         public void LoadUnreadedMessages()
         {
-            TextView tvName = (TextView)FindViewById<TextView>(Resource.Id.tvName);
+            TextView tvName = FindViewById<TextView>(Resource.Id.tvName);
             if (tvName == null && appset.LastCount.Count>0)
             {
                 if (appset.currentView==Resource.Layout.MainForm)
@@ -703,7 +703,7 @@ namespace SysaTro
                 {
                     var listView = FindViewById<ListView>(Resource.Id.listView);
 
-                    tvName = (TextView)FindViewById<TextView>(Resource.Id.tvName);
+                    tvName = FindViewById<TextView>(Resource.Id.tvName);
                     // The chat of a contact who sent the unread messages.
                     int position = Math.Max(0, Array.FindIndex(appset.Contacts, c => appset.LastCount.ContainsKey(c.IDUser)));
                     AdapterView.ItemClickEventArgs ev = new AdapterView.ItemClickEventArgs(listView, tvName, position, position);
@@ -729,7 +729,7 @@ namespace SysaTro
                         int n = appset.LastCount[id_user];
                         if (n > 0)
                         {
-                            LinearLayout ll = (LinearLayout)FindViewById<LinearLayout>(Resource.Id.llist);
+                            LinearLayout ll = FindViewById<LinearLayout>(Resource.Id.llist);
                             
                             int msgcnt = appset.History[id_user].Count - n;
 
@@ -781,15 +781,15 @@ namespace SysaTro
         {
             if (count == 1)
             {
-                RegisterUserAnswer  ans = ProxyService.RegisterUser(((TextView)FindViewById<EditText>(Resource.Id.edtHint)).Text.Replace("+",""));
+                RegisterUserAnswer  ans = ProxyService.RegisterUser(FindViewById<EditText>(Resource.Id.edtHint).Text.Replace("+",""));
                 if (ans.Status==HttpStatusCode.OK)
                 {
-                    appset.Phone = ((TextView)FindViewById<EditText>(Resource.Id.edtHint)).Text.Replace("+", "");
-                    TextView tvPhone = (TextView)FindViewById<TextView>(Resource.Id.tvPhone);
+                    appset.Phone = FindViewById<EditText>(Resource.Id.edtHint).Text.Replace("+", "");
+                    TextView tvPhone = FindViewById<TextView>(Resource.Id.tvPhone);
                     tvPhone.Text = "Укажите код подтверждения, высланный на указанный номер телефона";
-                    EditText edtPhone = (EditText)FindViewById<EditText>(Resource.Id.edtHint);
+                    EditText edtPhone = FindViewById<EditText>(Resource.Id.edtHint);
                     edtPhone.Text = "";
-                    Button btnSend = (Button)FindViewById<Button>(Resource.Id.btnSend);
+                    Button btnSend = FindViewById<Button>(Resource.Id.btnSend);
                     btnSend.Click += ValidateUser;
                     btnSend.Click -= RegisterUser;
                     count++;
