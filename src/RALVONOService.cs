@@ -64,10 +64,7 @@ namespace SysaTro
 			catch 
 			{
 			}
-			{
-				Settings set = new Settings();
-				return set;
-			}
+			return new Settings();
 		}
 
 		// Queued messages addressed to 0 are only the polling messages. They are dropped on load
@@ -177,7 +174,7 @@ namespace SysaTro
 							// From API 21 on, user activity is only signalled in power-save mode.
 							// Older versions hold a partial wake lock for each send, which is
 							// released at the end of the same pass.
-							if ((int)Android.OS.Build.VERSION.SdkInt >= 21) { 
+							if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop) { 
 								if (pm.IsPowerSaveMode) {
 									pm.UserActivity(1, true);
 								}

@@ -183,6 +183,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        Lollipop = 21,
         P = 28,
     }
 
