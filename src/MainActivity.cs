@@ -134,15 +134,13 @@ namespace SysaTro
             }
 
             // Load the menu item’s state from storage
-            var item1 = menu.GetItem(0);
-            item1.SetChecked(appset.longPlayAlarm);
+            menu.GetItem(0).SetChecked(appset.longPlayAlarm);
             return base.OnPrepareOptionsMenu(menu);
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            int itemId = item.ItemId;
-            if (itemId == Resource.Id.menuLongVibration)
+            if (item.ItemId == Resource.Id.menuLongVibration)
             {
                 item.SetChecked(!item.IsChecked);
                 appset.longPlayAlarm = item.IsChecked;
@@ -373,7 +371,7 @@ namespace SysaTro
 
                          if (ll.FindViewById(((int)appset.History[appset.Contacts[e.Id].IDUser][j].IDMessage))==null|| appset.History[appset.Contacts[e.Id].IDUser][j].To != appset.IDUser)
                     {
-                        LoadMessageToHistoryList(appset.History[appset.Contacts[e.Id].IDUser][j].TextMessage, appset.History[appset.Contacts[e.Id].IDUser][j].To == appset.IDUser ? false : true, appset.History[appset.Contacts[e.Id].IDUser][j].DateTimeMessage, appset.History[appset.Contacts[e.Id].IDUser][j].IDMessage);
+                        LoadMessageToHistoryList(appset.History[appset.Contacts[e.Id].IDUser][j].TextMessage, appset.History[appset.Contacts[e.Id].IDUser][j].To != appset.IDUser, appset.History[appset.Contacts[e.Id].IDUser][j].DateTimeMessage, appset.History[appset.Contacts[e.Id].IDUser][j].IDMessage);
                       }
                     j++;
                         if (j == appset.History[appset.Contacts[e.Id].IDUser].Count)
@@ -737,7 +735,7 @@ namespace SysaTro
                             {
                                 if (ll.FindViewById(((int)appset.History[id_user][n + i].IDMessage)) == null || appset.History[id_user][n + i].To != appset.IDUser)
                                 {
-                                    LoadMessageToHistoryList(appset.History[id_user][n + i].TextMessage, appset.History[id_user][n + i].To == appset.IDUser ? false : true, appset.History[id_user][n + i].DateTimeMessage, appset.History[id_user][n + i].IDMessage);
+                                    LoadMessageToHistoryList(appset.History[id_user][n + i].TextMessage, appset.History[id_user][n + i].To != appset.IDUser, appset.History[id_user][n + i].DateTimeMessage, appset.History[id_user][n + i].IDMessage);
                                 }
                                 if (isBackground == false && msgcnt > 0)
                                 {
@@ -893,8 +891,7 @@ namespace SysaTro
                 {
 
                 }
-            Settings settres = new Settings();
-            return settres;
+            return new Settings();
 
         }
         static bool isTestMessage(MessengerMessage msg)
