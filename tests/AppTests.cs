@@ -6,7 +6,7 @@ using SysaTro;
 using SysaTro.WellaVex;
 using Xunit;
 
-// The jobs as a user runs them from the launcher, against the server stand-in on 44380. The duty operator
+// The app as a user runs it from the launcher, against the server stand-in on 44380. The duty operator
 // (IDUser 1) and Ivanov (IDUser 2) register once a run; each test starts on a copy of their data folder.
 public class AppTests
 {

@@ -4,7 +4,7 @@ using SysaTro;
 using SysaTro.WellaVex;
 using Xunit;
 
-// The service's jobs between the duty operator (IDUser 1) and Ivanov (IDUser 2), each a launcher with its
+// Messages through the service between the duty operator (IDUser 1) and Ivanov (IDUser 2), each a launcher with its
 // own data folder, against the server stand-in on 44380.
 public class Messaging
 {

@@ -23,7 +23,7 @@ public class ProxyServiceTests
         Assert.Equal(HttpStatusCode.OK, ProxyService.AuthUser(phone, Server.PasswordHash(phone, code)).Status);
     }
 
-    // Job 13: a call that fails on a server moves on to the next; an expired token is renewed and the call repeated.
+    // A call that fails on a server moves on to the next; an expired token is renewed and the call repeated.
     [Fact]
     public async Task FailingServerIsLeftAndExpiredTokenRenewed()
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 public class SettingsTests
 {
-    // Job 14: a save without collections loads with empty ones and without queued polls (To 0);
+    // A save without collections loads with empty ones and without queued polls (To 0);
     // OnStop saves what was loaded.
     [Fact]
     public void SavedSettingsLoadOnStartAndSaveOnStop()
